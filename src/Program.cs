@@ -146,8 +146,9 @@ internal class Program
                             }
                             else
                             {
-                                // The logout is skipped on this path, and the return code stays 1.
+                                // The logout is skipped on this path, and the return code is 0.
                                 Console.WriteLine("Licence initialization failed: " + _licenceUsageStatus.ToString());
+                                _returnCode = 0;
                             }
                         }
                     }
