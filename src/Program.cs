@@ -182,8 +182,9 @@ internal class Program
         }
 
         Console.WriteLine("JobStarter finished");
-        // On failure the process waits for a key before it returns, so it does not end by itself.
-        if (_returnCode == 0)
+        // On failure the process waits for a key before it returns, unless nobody can press one
+        // (no interactive session or redirected input, as under a scheduler).
+        if (_returnCode == 0 && Environment.UserInteractive && !Console.IsInputRedirected)
         {
             Console.ReadKey();
         }

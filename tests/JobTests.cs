@@ -14,16 +14,16 @@ namespace JobStarter.Tests
 
         /// <summary>
         /// Starts the built JobStarter as users do, under script so that it has a terminal and a key
-        /// for Console.ReadKey, and returns what it printed and its exit code.
+        /// for Console.ReadKey, or with no terminal as a scheduler does, and returns what it printed
+        /// and its exit code.
         /// </summary>
-        static (string Output, int ExitCode) Run(string arguments)
+        static (string Output, int ExitCode) Run(string arguments, bool withTerminal = true)
         {
             string _dll = Path.Combine(AppContext.BaseDirectory.Replace(Path.Combine("tests", "bin"), Path.Combine("src", "bin")), "JobStarter.dll");
-            var _startInfo = new ProcessStartInfo("script", ["-qec", "dotnet \"" + _dll + "\" " + arguments, "/dev/null"])
-            {
-                RedirectStandardInput = true,
-                RedirectStandardOutput = true
-            };
+            string _command = "dotnet \"" + _dll + "\" " + arguments;
+            var _startInfo = withTerminal ? new ProcessStartInfo("script", ["-qec", _command, "/dev/null"]) : new ProcessStartInfo("sh", ["-c", _command]);
+            _startInfo.RedirectStandardInput = true;
+            _startInfo.RedirectStandardOutput = true;
             using (var _process = Process.Start(_startInfo)!)
             {
                 _process.StandardInput.WriteLine("x");
@@ -45,6 +45,9 @@ namespace JobStarter.Tests
             var (_output, _exitCode) = Run("");
             Assert.Contains("No arguments", _output);
             Assert.Equal(0, _exitCode);
+
+            // Under a scheduler nobody presses a key: it ends at once with 0, not with a crash.
+            Assert.Equal(0, Run("", false).ExitCode);
         }
 
         [Fact]
