@@ -49,7 +49,7 @@ internal class Program
                                 // Both the name and the system flag must match, so a non-system
                                 // user named SchedulerUser is ignored and a new system user is
                                 // added beside it.
-                                _user = _cEntities.Users.FirstOrDefault((aS => (aS.UserName == "SchedulerUser") && aS.IsSystemUser));
+                                _user = _cEntities.Users.FirstOrDefault(_existingUser => _existingUser.UserName == "SchedulerUser" && _existingUser.IsSystemUser);
                                 if (_user == null)
                                 {
                                     Console.WriteLine("SchedulerUser not found");
