@@ -104,21 +104,21 @@ internal class Program
                                         try
                                         {
                                             Console.WriteLine("Task: " + _job);
-                                            if (_job == ("MIGimport"))
+                                            if (_job == "MIGimport")
                                             {
                                                 Console.WriteLine("Starting MIG Import");
                                                 await Task.Run(() => MIG_Import.PerformSync(RightsManager.UserEnvironment));
                                                 Console.WriteLine("MIG Import finished");
                                             }
 
-                                            if (_job == ("MIGexport"))
+                                            if (_job == "MIGexport")
                                             {
                                                 Console.WriteLine("Starting MIG Export");
                                                 using (var _aEntities = CurrentState.GetDefaultEntities(false))
                                                 {
                                                     // A true export result keeps 1, and false sets 0,
                                                     // which stops any later jobs.
-                                                    _returnCode = await Task.Run(() => (MIG_Reporting.ExportRohdaten(_aEntities)) ? 1 : 0);
+                                                    _returnCode = await Task.Run(() => MIG_Reporting.ExportRohdaten(_aEntities) ? 1 : 0);
                                                 }
 
                                                 Console.WriteLine("MIG Export finished");
