@@ -17,7 +17,7 @@ internal class Program
             Console.WriteLine("Starting JobStarter");
             RightsManager.CurrentApplicationFamily = GartetixApplicationFamily.Scheduler; // NOT A GUI!!!! 
             Console.WriteLine("Initializing Coop");
-            bool _initialized = Coop.InitializeInstance();
+            Coop.InitializeInstance();
             Console.WriteLine("Checking Ini");
             // The ini path must be a non-blank, existing directory, or no jobs run and the result
             // is 0.
@@ -92,8 +92,7 @@ internal class Program
                             {
                                 Console.WriteLine("Licence initialized");
                                 Console.WriteLine("Checking Tasks");
-                                var _jobs = IniTools.Jobs;
-                                foreach (string _job in _jobs)
+                                foreach (string _job in IniTools.Jobs)
                                 {
                                     // After the first failure the remaining jobs are skipped. Only
                                     // an export returning false or an exception counts as failure;
